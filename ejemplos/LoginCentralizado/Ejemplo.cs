@@ -17,7 +17,7 @@ namespace EjemploLogin
         public void ProcessRequest(HttpContext context)
         {
             AutoLogin autoLogin = new AutoLogin(PassPhrase, SaltValue, HashAlgorithm, Iterations, InitVector, KeySize);
-            string usuario = context.Request["usuario"], destino = context.Request["destino"];
+            string usuario = context.Request.QueryString["usuario"], destino = context.Request.QueryString["destino"];
             if (usuario != null && destino != null)
             {
                 // Sustituto del inicio de sesión de la aplicación de origen.
