@@ -69,15 +69,13 @@ namespace Pruebas
         [Fact]
         public async Task LoguearRechazaUnTokenDeMasDeCincoMinutos()
         {
-            // Loguear toma la hora del token como de hoy.
-            while (DateTime.Now.TimeOfDay < TimeSpan.FromMinutes(7) || DateTime.Now.TimeOfDay > new TimeSpan(23, 59, 50))
-            {
-                await Task.Delay(1000);
-            }
             Encriptador encriptador = new Encriptador(Ejemplo.PassPhrase, Ejemplo.SaltValue, Ejemplo.HashAlgorithm, Ejemplo.Iterations, Ejemplo.InitVector, Ejemplo.KeySize);
-            HttpResponseMessage respuesta = await new HttpClient().GetAsync(Direccion + "?token=" + Uri.EscapeDataString(encriptador.Encriptar("ana") + ";" + encriptador.Encriptar("0|0")));
-            Assert.Equal(HttpStatusCode.InternalServerError, respuesta.StatusCode);
-            Assert.Contains("Token vencido", await respuesta.Content.ReadAsStringAsync());
+            foreach (DateTime hora in new[] { DateTime.Now.AddMinutes(-6), DateTime.Now.AddDays(-1).AddMinutes(1) })
+            {
+                HttpResponseMessage respuesta = await new HttpClient().GetAsync(Direccion + "?token=" + Uri.EscapeDataString(encriptador.Encriptar("ana") + ";" + encriptador.Encriptar(hora.ToString("H|m|yyyy|M|d"))));
+                Assert.Equal(HttpStatusCode.InternalServerError, respuesta.StatusCode);
+                Assert.Contains("Token vencido", await respuesta.Content.ReadAsStringAsync());
+            }
         }
     }
 }

@@ -55,7 +55,7 @@ namespace LoginCentralizado
             try
             {
                 string usuario = Encriptador.Encriptar(HttpContext.Current.User.Identity.Name);
-                string hora = Encriptador.Encriptar(string.Format("{0}|{1}", DateTime.Now.Hour, DateTime.Now.Minute));
+                string hora = Encriptador.Encriptar(string.Format("{0}|{1}|{2}|{3}|{4}", DateTime.Now.Hour, DateTime.Now.Minute, DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day));
                 string query = "?token=" + HttpUtility.HtmlEncode(usuario + ";" + hora);
                 
                 string url_query = url + query;
@@ -93,7 +93,7 @@ namespace LoginCentralizado
             string nameUsuario = Encriptador.Desencriptar(valores[0]);
             string hora = Encriptador.Desencriptar(valores[1]);
             string[] partesHora = hora.Split(new string[] { "|" }, StringSplitOptions.RemoveEmptyEntries);
-            DateTime fechaHora = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, int.Parse(partesHora[0]), int.Parse(partesHora[1]), DateTime.Now.Second);
+            DateTime fechaHora = new DateTime(int.Parse(partesHora[2]), int.Parse(partesHora[3]), int.Parse(partesHora[4]), int.Parse(partesHora[0]), int.Parse(partesHora[1]), DateTime.Now.Second);
 
             TimeSpan dif = DateTime.Now - fechaHora;
 
