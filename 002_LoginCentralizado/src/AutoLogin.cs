@@ -58,8 +58,7 @@ namespace LoginCentralizado
                 string hora = Encriptador.Encriptar(string.Format("{0}|{1}|{2}|{3}|{4}", DateTime.Now.Hour, DateTime.Now.Minute, DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day));
                 string query = "?token=" + HttpUtility.HtmlEncode(usuario + ";" + hora);
                 
-                string url_query = url + query;
-                HttpContext.Current.Response.Redirect(url_query, false);
+                HttpContext.Current.Response.Redirect(url + query, false);
 
             }
             catch (Exception ex)
@@ -101,9 +100,9 @@ namespace LoginCentralizado
             {
                 FormsAuthentication.Initialize();
 
-                FormsAuthenticationTicket ticket1 = new FormsAuthenticationTicket(1, nameUsuario, DateTime.Now, DateTime.Now.AddMinutes(30.0), false, "", FormsAuthentication.FormsCookiePath);
+                FormsAuthenticationTicket ticket = new FormsAuthenticationTicket(1, nameUsuario, DateTime.Now, DateTime.Now.AddMinutes(30), false, "", FormsAuthentication.FormsCookiePath);
 
-                HttpContext.Current.Response.Cookies.Add(new HttpCookie(FormsAuthentication.FormsCookieName, FormsAuthentication.Encrypt(ticket1)));
+                HttpContext.Current.Response.Cookies.Add(new HttpCookie(FormsAuthentication.FormsCookieName, FormsAuthentication.Encrypt(ticket)));
             }
             else
             {
